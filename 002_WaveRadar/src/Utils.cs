@@ -76,7 +76,7 @@ namespace WaveRadar
             // Null means either that nothing answered or that the scan was cancelled or never
             // connected; callers cannot tell these cases apart.
             byte? retAddress = null;
-            ModbusClient tempClient = new ModbusClient(portName: portName)
+            ModbusClient tempClient = new ModbusClient(null, portName)
             {
                 BaudRate = Helpers.IniBaudRateToModbusBaudRate(baudRate),
                 Parity = Helpers.IniParityToModbusParity(parity),

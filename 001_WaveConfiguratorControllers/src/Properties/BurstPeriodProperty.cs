@@ -22,9 +22,9 @@ namespace WaveConfigurator.Controllers.Properties
         public override async Task<WaveRadar.WaveRadar.BurstPeriod> Update()
         {
             var burstPeriod = await this.waveRadar.ReadBurstPeriod();
-            // Only a raw value of zero maps to Continous; every other value the device returns,
-            // however large, is shown as Standard.
-            return burstPeriod == 0 ? WaveRadar.WaveRadar.BurstPeriod.Continous : WaveRadar.WaveRadar.BurstPeriod.Standard;
+            // Only a raw value of zero maps to SYNCHRONIZED; every other value the device returns,
+            // however large, is shown as UNSYNCHRONIZED.
+            return burstPeriod == 0 ? WaveRadar.WaveRadar.BurstPeriod.SYNCHRONIZED : WaveRadar.WaveRadar.BurstPeriod.UNSYNCHRONIZED;
         }
 
         internal override string StringFromT(WaveRadar.WaveRadar.BurstPeriod value)
