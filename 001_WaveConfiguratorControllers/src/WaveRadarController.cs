@@ -21,6 +21,7 @@ namespace WaveConfigurator.Controllers
         public StopBitsProperty StopBits { get; }
         public ModbusAddressProperty ModbusAddress { get; }
         public ReferenceHeightProperty ReferenceHeight { get; }
+        public ReferenceOffsetProperty ReferenceOffset { get; }
         public HoldOffDistanceProperty HoldOffDistance { get; }
         public CalibrationOffsetProperty CalibrationOffset { get; }
         public SamplingFrequencyProperty SamplingFrequency { get; }
@@ -70,6 +71,7 @@ namespace WaveConfigurator.Controllers
             StopBits = new StopBitsProperty(waveRadar);
             ModbusAddress = new ModbusAddressProperty(waveRadar);
             ReferenceHeight = new ReferenceHeightProperty(waveRadar);
+            ReferenceOffset = new ReferenceOffsetProperty(waveRadar);
             HoldOffDistance = new HoldOffDistanceProperty(waveRadar);
             CalibrationOffset = new CalibrationOffsetProperty(waveRadar);
             SamplingFrequency = new SamplingFrequencyProperty(waveRadar);
@@ -233,6 +235,9 @@ namespace WaveConfigurator.Controllers
 
                 if (running)
                     await ReferenceHeight.FetchValue().ConfigureAwait(false);
+
+                if (running)
+                    await ReferenceOffset.FetchValue().ConfigureAwait(false);
 
                 if (running)
                     await HoldOffDistance.FetchValue().ConfigureAwait(false);

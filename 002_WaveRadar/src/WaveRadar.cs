@@ -46,7 +46,9 @@ namespace WaveRadar
         public WaveRadar(string port, byte modbusAddress, INI.CM_BaudRate baudRate, INI.CM_Parity parity, INI.CM_StopBits stopBits)
         {
             ModbusAddress = modbusAddress;
-            _client = new ModbusClient(modbusAddress, port)
+            // No address filter on replies: SetModbusAddress moves the device to a new address,
+            // and its replies come from there.
+            _client = new ModbusClient(null, port)
             {
                 BaudRate = Helpers.IniBaudRateToModbusBaudRate(baudRate),
                 Parity = Helpers.IniParityToModbusParity(parity),
