@@ -15,7 +15,7 @@ namespace WaveConfigurator.Tests
     /// </summary>
     public abstract class GaugeTest : IDisposable
     {
-        protected readonly string Link = Path.Combine(Path.GetTempPath(), "ttyTEST" + Guid.NewGuid().ToString("N"));
+        protected readonly string Link = NewLink();
         protected readonly Gauge Gauge;
         private WaveRadarController controller;
 
@@ -33,6 +33,14 @@ namespace WaveConfigurator.Tests
             controller = new WaveRadarController(Link, address, CM_BaudRate.BaudRate_9600, CM_Parity.None, CM_StopBits.One_StopBit);
             WaitUntil(() => controller.Wave.Waves.Count > 0 || controller.InitializationError);
             return controller;
+        }
+
+        /// <summary>
+        /// A fresh path for a test's end of a pseudo-terminal pair.
+        /// </summary>
+        internal static string NewLink()
+        {
+            return Path.Combine(Path.GetTempPath(), "ttyTEST" + Guid.NewGuid().ToString("N"));
         }
 
         internal static void WaitUntil(Func<bool> condition)

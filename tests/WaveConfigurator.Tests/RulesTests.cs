@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading;
@@ -16,7 +15,7 @@ namespace WaveConfigurator.Tests
 {
     public class RulesTests
     {
-        private readonly string link = Path.Combine(Path.GetTempPath(), "ttyTEST" + Guid.NewGuid().ToString("N"));
+        private readonly string link = GaugeTest.NewLink();
 
         private static WaveRadar.WaveRadar Radar(string port)
         {
