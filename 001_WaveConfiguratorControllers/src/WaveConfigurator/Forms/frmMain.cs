@@ -79,6 +79,8 @@ namespace WaveConfigurator.Forms
             }
             scanCts = new CancellationTokenSource();
             btnScan.Text = "Cancel";
+            btnTest.Enabled = false;
+            btnConnect.Enabled = false;
             try
             {
                 var progress = new Progress<byte>(address => lblStatus.Text = "Trying address " + address);
@@ -98,6 +100,7 @@ namespace WaveConfigurator.Forms
             {
                 scanCts = null;
                 btnScan.Text = "Scan";
+                SetConnected(false);
             }
         }
 
@@ -108,6 +111,9 @@ namespace WaveConfigurator.Forms
                 return;
             }
             lblStatus.Text = "Testing address " + address;
+            btnScan.Enabled = false;
+            btnTest.Enabled = false;
+            btnConnect.Enabled = false;
             try
             {
                 bool answers = await Utils.TestConnection(cbxPort.Text, (byte)address, BaudRate, Parity, StopBits);
@@ -117,6 +123,10 @@ namespace WaveConfigurator.Forms
             {
                 lblStatus.Text = "";
                 MessageBox.Show("Test failed. " + ex.Message, "Test", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                SetConnected(false);
             }
         }
 
