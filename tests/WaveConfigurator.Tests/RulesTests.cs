@@ -92,11 +92,15 @@ namespace WaveConfigurator.Tests
                 peer.Write(reply);
                 await Assert.ThrowsAsync<ModbusTimeoutException>(() => read);
 
-                // An exception reply surfaces as its message.
+                // An exception reply to a write or a read surfaces as its message.
                 var write = client.WriteRegisters(246, new List<Register> { new Register { Address = 7, Value = 1 } });
                 Receive(peer, 11);
                 peer.Write(Frame(246, 0x90, 2));
                 Assert.Equal("Illegal Data Address", (await Assert.ThrowsAsync<ModbusException>(() => write)).Message);
+                read = client.ReadHoldingRegisters(246, 30000, 2);
+                Receive(peer, 8);
+                peer.Write(Frame(246, 0x83, 2));
+                Assert.Equal("Illegal Data Address", (await Assert.ThrowsAsync<ModbusException>(() => read)).Message);
 
                 // An input read of 6 registers asks for 7 and returns 6.
                 var input = client.ReadInputRegisters(246, 51020, 6);

@@ -224,9 +224,13 @@ namespace WaveRadar.Modbus
                     return false;
                 }
 
+                if ((0x80 & responseMessage.Function) != 0)
+                {
+                    return true;
+                }
+
                 // Data[0] is the byte count, two per register requested. For example, 10 registers
-                // give 20. An exception reply carries its code in this byte, so it is only
-                // accepted when the code happens to equal that count.
+                // give 20.
                 if (responseMessage.Data[0] != 2 * (count + (read1Extra ? 1 : 0)))
                 {
                     return false;
