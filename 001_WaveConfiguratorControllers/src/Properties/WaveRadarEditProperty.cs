@@ -66,8 +66,7 @@ namespace WaveConfigurator.Controllers.Properties
             // (about 5 s at 250 ms each) do not use up the general tries.
             var acknowledgeRetries = 20;
 
-            // A false return from Set is neither counted nor thrown, so the loop keeps calling Set
-            // until one succeeds or an exception uses up a counter.
+            // A false return from Set is thrown below, so it uses up a try like any other failure.
             while (tries > 0 && acknowledgeRetries > 0)
             {
                 try
@@ -82,6 +81,7 @@ namespace WaveConfigurator.Controllers.Properties
                         await this.FetchValue(5, false).ConfigureAwait(false);
                         break;
                     }
+                    throw new Exception(value + " was not accepted");
                 }
                 catch (Exception e)
                 {

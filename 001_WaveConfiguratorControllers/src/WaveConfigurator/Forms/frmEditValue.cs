@@ -75,11 +75,12 @@ namespace WaveConfigurator.Forms
             catch (Exception ex)
             {
                 MessageBox.Show("Exception trying to set the value for " + wrep.Desctiption + ". " + ex.Message, "Unable to set value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
             finally
             {
                 btnOk.Enabled = true;
-                cbxNewValue.Enabled = false;
+                cbxNewValue.Enabled = true;
                 btnCancel.Enabled = true;
                 ControlBox = true;
                 btnOk.Text = originalOkButtonText;
