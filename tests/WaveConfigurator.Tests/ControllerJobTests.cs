@@ -77,6 +77,10 @@ namespace WaveConfigurator.Tests
             Assert.Equal("8", controller.SamplingFrequency.Value);
             await controller.BurstPeriod.FetchValue();
             Assert.Equal("UNSYNCHRONIZED", controller.BurstPeriod.Value);
+
+            // A value the driver refuses uses up the tries and is reported.
+            var refused = await Assert.ThrowsAsync<System.Exception>(() => controller.ModbusAddress.SetValue("244"));
+            Assert.Equal("244 was not accepted", refused.Message);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using WaveConfigurator.Controllers;
 using WaveConfigurator.Forms;
 using Xunit;
 
@@ -33,6 +35,36 @@ namespace WaveConfigurator.Tests
                 ((Button)Find("btnScan")).PerformClick();
                 WaitForStatus("Scan cancelled");
                 Assert.True(Find("btnScan").Enabled && Find("btnTest").Enabled && Find("btnConnect").Enabled);
+            }
+        }
+
+        [Fact]
+        public void A_failed_edit_is_told_and_the_dialog_stays_open()
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var controller = Connect();
+            // The gauge holds no register 30000, so it refuses the write.
+            using (var form = new frmEditValue(controller.AddSupportRegister(30000, DATA_TYPE.DWORD)))
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                string told = null;
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Unable to set value").ToList())
+                    {
+                        told = box.Text;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                form.Show();
+                form.Value = "5";
+                var ok = (Button)form.Controls.Find("btnOk", true)[0];
+                string okText = ok.Text;
+                ok.PerformClick();
+                WaitUntil(() => { Application.DoEvents(); return ok.Text == okText; });
+                Assert.Equal("Unable to set value", told);
+                Assert.NotEqual(DialogResult.OK, form.DialogResult);
             }
         }
     }
