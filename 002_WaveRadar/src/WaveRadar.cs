@@ -456,7 +456,7 @@ namespace WaveRadar
                 // The wave is read in chunks of at most 62 floats. With signalLength 150 the reads
                 // are 62, 62 and 26 floats, starting at 51020, 51144 and 51268.
                 ushort noFloatsToRead = (length > max) ? ((ushort)max) : (length);
-                for(int tries = 3; tries > 0; tries--)
+                for(int tries = 3; tries > 0; )
                 {
                     checkCancelation();
                     try

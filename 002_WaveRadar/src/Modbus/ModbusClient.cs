@@ -46,8 +46,8 @@ namespace WaveRadar.Modbus
         {
             try
             {
-                // A new transport is built on every Connect, so calling Connect twice without
-                // Disconnect leaves the first transport's threads and port running.
+                // A new transport is built on every Connect, so a running one is stopped first.
+                transport?.Stop();
                 transport = new ModbusRtuTransport(Address, PortName, BaudRate, DataBits, StopBits, Parity);
                 // Without a value here the transport keeps its own default request timeout.
                 if (RequestTimeout.HasValue)

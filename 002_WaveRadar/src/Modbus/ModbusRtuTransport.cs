@@ -131,12 +131,13 @@ namespace WaveRadar.Modbus
             // on a closed port.
             this.readThread.Join();
 
-            this.port.Close();
-
             // The writer can only leave Take through cancellation, so Cancel must come before Join
-            // or Stop hangs.
+            // or Stop hangs. It is joined before the port closes, so a frame it is about to send
+            // still goes to an open port.
             this.writeThreadCts.Cancel();
             this.writeThread.Join();
+
+            this.port.Close();
 
             this.requestsToSend.Dispose();
             this.requestsToSend = null;
