@@ -108,7 +108,13 @@ namespace WaveConfigurator.Tests
                 peer.Write(Frame(246, 0x04, 14, 0, 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 6, 0, 7));
                 Assert.Equal(new ushort[] { 1, 2, 3, 4, 5, 6 }, (await input).Select(r => r.Value));
 
+                // A Disconnect while the writer waits to send a request leaves it a port to send to.
                 await client.Disconnect();
+                client.BaudRate = 300;
+                await client.Connect();
+                read = client.ReadHoldingRegisters(246, 300, 2);
+                await client.Disconnect();
+                Assert.Equal(Frame(246, 0x03, 0x01, 0x2C, 0x00, 0x02), Receive(peer, 8));
             }
         }
 
