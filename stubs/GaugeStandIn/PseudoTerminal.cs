@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace GaugeStandIn
 {
@@ -24,7 +25,7 @@ namespace GaugeStandIn
         [DllImport("libc")] private static extern int posix_openpt(int flags);
         [DllImport("libc")] private static extern int grantpt(int fd);
         [DllImport("libc")] private static extern int unlockpt(int fd);
-        [DllImport("libc")] private static extern IntPtr ptsname(int fd);
+        [DllImport("libc")] private static extern int ptsname_r(int fd, StringBuilder buffer, UIntPtr length);
         [DllImport("libc")] private static extern int open(string path, int flags);
         [DllImport("libc")] private static extern int close(int fd);
         [DllImport("libc")] private static extern int tcgetattr(int fd, byte[] termios);
@@ -44,11 +45,13 @@ namespace GaugeStandIn
         public PseudoTerminal(string link)
         {
             master = posix_openpt(O_RDWR | O_NOCTTY);
-            if (master < 0 || grantpt(master) != 0 || unlockpt(master) != 0)
+            // ptsname_r, as ptsname shares one buffer among the threads that make pairs at once.
+            var name = new StringBuilder(64);
+            if (master < 0 || grantpt(master) != 0 || unlockpt(master) != 0 || ptsname_r(master, name, (UIntPtr)name.Capacity) != 0)
             {
                 throw new IOException("Cannot make a pseudo-terminal pair");
             }
-            string slavePath = Marshal.PtrToStringAnsi(ptsname(master));
+            string slavePath = name.ToString();
             slave = open(slavePath, O_RDWR | O_NOCTTY);
             // Raw mode: no echo and no line editing, as on a serial line.
             var termios = new byte[256];
