@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the gauge stand-in on /tmp/ttyGAUGE, then the WaveConfigurator window with the modem-line
 # library preloaded (stubs/preload.sh); the stand-in stops when the window closes.
-# Build first (dotnet build); under no display run it with xvfb-run.
+# Build first (dotnet build); under no display run it with xvfb-run -s -noreset.
 set -e
 root="$(cd "$(dirname "$0")/.." && pwd)"
 rm -f /tmp/ttyGAUGE
