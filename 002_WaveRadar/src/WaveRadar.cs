@@ -339,6 +339,11 @@ namespace WaveRadar
             Trace.TraceInformation("Issuing 65k Command");
             bool ok = await Write65kCommand(_65KCOMMAND_GETWAVE_COMMAND_ID, _65KCOMMAND_GETWAVE_ARG_1, _65KCOMMAND_GETWAVE_ARG_2).ConfigureAwait(false);
             Trace.TraceInformation($"65k Command complete: {ok}");
+            // A refused command leaves the status and buffer of an earlier one, so nothing is read.
+            if (!ok)
+            {
+                throw new Exception("Cannot get wave");
+            }
 
             Trace.TraceInformation("Checking CMD status for OK");
             // Environment.TickCount is in milliseconds, so the difference is compared against
