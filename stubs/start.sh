@@ -9,4 +9,4 @@ rm -f /tmp/ttyGAUGE
 gauge=$!
 trap 'kill $gauge 2>/dev/null; rm -f /tmp/ttyGAUGE' EXIT
 while [ ! -L /tmp/ttyGAUGE ]; do kill -0 $gauge; sleep 0.1; done
-"$root/stubs/preload.sh" mono "$root/001_WaveConfiguratorControllers/bin/Debug/net48/WaveConfigurator.exe"
+"$root/stubs/preload.sh" mono "$root/WaveConfigurator/bin/Debug/net48/WaveConfigurator.exe"
