@@ -127,14 +127,14 @@ namespace WaveRadar
         /// Only the given address is probed; no scan is run.
         /// </summary>
         public static async Task<bool> TestConnection(
-            string host,
+            string portName,
             byte modbusDevice,
             INI.CM_BaudRate baudRate,
             INI.CM_Parity parity,
             INI.CM_StopBits stopBits)
         {
             bool canConnect = false;
-            ModbusClient tempClient = new ModbusClient(modbusDevice, host)
+            ModbusClient tempClient = new ModbusClient(modbusDevice, portName)
             {
                 BaudRate = Helpers.IniBaudRateToModbusBaudRate(baudRate),
                 Parity = Helpers.IniParityToModbusParity(parity),

@@ -30,7 +30,7 @@ namespace WaveRadar
         private const ushort _ADDRESS_65K_COMMAND_ID = 65000;
         private const ushort _ADDRESS_65K_COMMAND_ARG_1 = 65002;
         private const ushort _ADDRESS_65K_COMMAND_ARG_2 = 65004;
-        private const ushort _ADDRES_SIGNAL_BUFFER_SAMPLES = 51020;
+        private const ushort _ADDRESS_SIGNAL_BUFFER_SAMPLES = 51020;
         public enum BurstPeriod
         {
             SYNCHRONIZED = 0,
@@ -454,7 +454,7 @@ namespace WaveRadar
             }
             ushort length = (ushort)signalLength;
             List<Register> registers = new List<Register>();
-            ushort address = _ADDRES_SIGNAL_BUFFER_SAMPLES;
+            ushort address = _ADDRESS_SIGNAL_BUFFER_SAMPLES;
             uint max = 62; // Max floats per Modbus read
             while (length > 0)
             {

@@ -60,10 +60,10 @@ namespace WaveConfigurator.Controllers
         private CancellationTokenSource cts;
         private readonly ManualResetEventSlim pollingThreadStopped;
 
-        public WaveRadarController(string serielPort, byte modbusAddress, CM_BaudRate baudRate, CM_Parity parity, CM_StopBits stopBits)
+        public WaveRadarController(string serialPort, byte modbusAddress, CM_BaudRate baudRate, CM_Parity parity, CM_StopBits stopBits)
         {
 
-            waveRadar = new WaveRadar.WaveRadar(serielPort, modbusAddress, baudRate, parity, stopBits);
+            waveRadar = new WaveRadar.WaveRadar(serialPort, modbusAddress, baudRate, parity, stopBits);
 
             BaudRate = new BaudRateProperty(waveRadar);
 

@@ -21,7 +21,7 @@ namespace WaveConfigurator.Forms
 
             wrep = wrp;
 
-            gbxPropertyValue.Text = wrp.Desctiption;
+            gbxPropertyValue.Text = wrp.Description;
             lblCurrentValue.Text = wrp.ValueAndUnits;
              
             // A list of allowed values makes the box a fixed drop-down. Without one, free text is
@@ -74,7 +74,7 @@ namespace WaveConfigurator.Forms
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Exception trying to set the value for " + wrep.Desctiption + ". " + ex.Message, "Unable to set value", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Exception trying to set the value for " + wrep.Description + ". " + ex.Message, "Unable to set value", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
             finally

@@ -167,7 +167,7 @@ namespace WaveConfigurator.Forms
         /// </summary>
         private void AddRow(IWaveRadarProperty property)
         {
-            var item = new ListViewItem(new[] { property.Desctiption, property.ValueAndUnits }) { Tag = property };
+            var item = new ListViewItem(new[] { property.Description, property.ValueAndUnits }) { Tag = property };
             lvwProperties.Items.Add(item);
             property.OnValueChanged += (s, a) => BeginInvoke(new Action(() => item.SubItems[1].Text = property.ValueAndUnits));
         }

@@ -31,11 +31,11 @@ namespace WaveRadar.Modbus
         /// Address filters received frames by their first byte; null accepts frames from any device
         /// on the bus.
         /// </summary>
-        public ModbusClient(byte? address, string portName, TimeSpan? equestTimeout = null)
+        public ModbusClient(byte? address, string portName, TimeSpan? requestTimeout = null)
         {
             Address = address;
             PortName = portName;
-            RequestTimeout = equestTimeout;
+            RequestTimeout = requestTimeout;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace WaveConfigurator.Controllers.Properties
         /// </summary>
         event System.EventHandler OnValueChanged;
         string Value { get; }
-        string Desctiption { get; }
+        string Description { get; }
         string Units { get; }
         string ValueAndUnits { get; }
         /// <summary>

@@ -74,7 +74,7 @@ namespace WaveConfigurator.Controllers.Properties
                     // TFromString can throw on bad text; that counts as a normal failed try.
                     if (await this.Set(this.TFromString(value)).ConfigureAwait(false))
                     {
-                        Trace.TraceInformation("Setting " + this.Desctiption + " to " + value);
+                        Trace.TraceInformation("Setting " + this.Description + " to " + value);
 
                         // Reads the value back after a successful write so the displayed value
                         // shows the device's stored value.
@@ -85,7 +85,7 @@ namespace WaveConfigurator.Controllers.Properties
                 }
                 catch (Exception e)
                 {
-                    Trace.TraceError("Error setting " + this.Desctiption + " to " + value);
+                    Trace.TraceError("Error setting " + this.Description + " to " + value);
 
                     // Busy is detected by comparing message text with the exception made for code
                     // 5.

@@ -24,7 +24,7 @@ namespace WaveConfigurator.Controllers.Properties
             }
         }
 
-        public string Desctiption { get; }
+        public string Description { get; }
 
         public string Units { get; }
 
@@ -36,7 +36,7 @@ namespace WaveConfigurator.Controllers.Properties
         public WaveRadarProperty(WaveRadar.WaveRadar waveRadar, string description, string units)
         {
             this.waveRadar = waveRadar;
-            Desctiption = description;
+            Description = description;
             Units = units;
         }
 
@@ -58,12 +58,12 @@ namespace WaveConfigurator.Controllers.Properties
                     // handlers must marshal to it.
                     var v = await Update().ConfigureAwait(false);
                     internalValue = v;
-                    Trace.TraceInformation("Reading " + Desctiption + ", value = " + StringFromT(internalValue));
+                    Trace.TraceInformation("Reading " + Description + ", value = " + StringFromT(internalValue));
                 }
                 catch
                 {
                     tries--;
-                    Trace.TraceError("Error reading " + Desctiption);
+                    Trace.TraceError("Error reading " + Description);
                     // Rethrows only after the final attempt, leaving isUpdating true and skipping
                     // OnValueChanged.
                     if (tries == 0 && !silentErrors) throw;
