@@ -45,7 +45,7 @@ namespace WaveRadar
                 {
                     // The information file version register serves only as a probe; its value is
                     // ignored and only the register count is checked.
-                    if ((await modbusClient.ReadInputRegisters(address, (ushort)INI.DeviceInfo_InfoFileVerNum.RegisterAddress, 1).ConfigureAwait(false)).Count == 1)
+                    if ((await modbusClient.ReadInputRegisters(address, INI.DeviceInfo_InfoFileVerNum.RegisterAddress, 1).ConfigureAwait(false)).Count == 1)
                     {
                         return true;
                     }

@@ -53,7 +53,7 @@ namespace WaveRadar
                 BaudRate = Helpers.IniBaudRateToModbusBaudRate(baudRate),
                 Parity = Helpers.IniParityToModbusParity(parity),
                 StopBits = Helpers.IniStopBitsToModbusStopBits(stopBits),
-                DataBits = 8
+                DataBits = Utils.DATA_BITS
             };
         }
 
@@ -101,9 +101,8 @@ namespace WaveRadar
         #region Modbus parameters 
         public async Task<INI.CM_BaudRate> ReadBaudRate()
         {
-            var ret = await ReadHREGEnum(INI.CM_Modbus_Ch1BaudRate.RegisterAddress).ConfigureAwait(false);
             // The register holds the enum's integer value, which is cast straight back.
-            return (INI.CM_BaudRate)(int)ret;
+            return (INI.CM_BaudRate)await ReadHREGEnum(INI.CM_Modbus_Ch1BaudRate.RegisterAddress).ConfigureAwait(false);
         }
         // BaudRate
         public async Task<bool> SetBaudRate(INI.CM_BaudRate baudRate)
@@ -112,7 +111,7 @@ namespace WaveRadar
 
             // The device is written first, and the local port setting changes only if that write
             // succeeds. Later traffic then uses the new setting.
-            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1BaudRate.RegisterAddress, ((uint)(int)(baudRate)))).ConfigureAwait(false))
+            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1BaudRate.RegisterAddress, (uint)baudRate)).ConfigureAwait(false))
             {
                 BaudRate = portBaudRate;
                 return true;
@@ -122,15 +121,14 @@ namespace WaveRadar
 
         public async Task<INI.CM_Parity> ReadParity()
         {
-            var ret = await ReadHREGEnum(INI.CM_Modbus_Ch1Parity.RegisterAddress).ConfigureAwait(false);
-            return (INI.CM_Parity)(int)ret;
+            return (INI.CM_Parity)await ReadHREGEnum(INI.CM_Modbus_Ch1Parity.RegisterAddress).ConfigureAwait(false);
         }
         // Parity
         public async Task<bool> SetParity(INI.CM_Parity parity)
         {
             Parity portParity = Helpers.IniParityToModbusParity(parity);
 
-            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1Parity.RegisterAddress, (uint)(int)(parity))).ConfigureAwait(false))
+            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1Parity.RegisterAddress, (uint)parity)).ConfigureAwait(false))
             {
                 Parity = portParity;
                 return true;
@@ -140,15 +138,14 @@ namespace WaveRadar
 
         public async Task<INI.CM_StopBits> ReadStopBits()
         {
-            var ret = await ReadHREGEnum(INI.CM_Modbus_Ch1StopBits.RegisterAddress).ConfigureAwait(false);
-            return (INI.CM_StopBits)(int)ret;
+            return (INI.CM_StopBits)await ReadHREGEnum(INI.CM_Modbus_Ch1StopBits.RegisterAddress).ConfigureAwait(false);
         }
         // StopBits
         public async Task<bool> SetStopBits(INI.CM_StopBits stopBits)
         {
             StopBits portStopBits = Helpers.IniStopBitsToModbusStopBits(stopBits);
 
-            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1StopBits.RegisterAddress, (uint)(int)(stopBits))).ConfigureAwait(false))
+            if (await WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_Ch1StopBits.RegisterAddress, (uint)stopBits)).ConfigureAwait(false))
             {
                 StopBits = portStopBits;
                 return true;
@@ -166,7 +163,7 @@ namespace WaveRadar
         public async Task<bool> SetModbusAddress(byte address)
         {
             // Accepted values are 1..243, or the protected default address.
-            if((address >= 1 && address <= 243) // Valid value
+            if((address >= Utils.MIN_VALID_MODBUS_ADDRESS && address <= Utils.MAX_VALID_MODBUS_ADDRESS) // Valid value
             || address == INI.CM_DefaultProtected_ModbusAddress.DefaultValue) // Default value
             {
                 // The address field is changed only after the device accepts the write, so this
@@ -190,7 +187,7 @@ namespace WaveRadar
         }
         private Task<bool> SetBurstPeriod(BurstPeriod period)
         {
-            return WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_BurstPeriod.RegisterAddress, (uint)(int)period));
+            return WriteClientRegisters(CreateDwordRegisters(INI.CM_Modbus_BurstPeriod.RegisterAddress, (uint)period));
         }
 
         // SamplingFrequency
@@ -215,7 +212,7 @@ namespace WaveRadar
             // to UNSYNCHRONIZED (100). It is written only when the current value differs.
             if (frequency <= 5)
             {
-                if( await ReadBurstPeriod().ConfigureAwait(false) != 0 )
+                if( await ReadBurstPeriod().ConfigureAwait(false) != (uint)BurstPeriod.SYNCHRONIZED )
                 {
                     await SetBurstPeriod(BurstPeriod.SYNCHRONIZED).ConfigureAwait(false);
                 }
@@ -223,7 +220,7 @@ namespace WaveRadar
             }
             else
             {
-                if(await ReadBurstPeriod().ConfigureAwait(false) != 100)
+                if(await ReadBurstPeriod().ConfigureAwait(false) != (uint)BurstPeriod.UNSYNCHRONIZED)
                 {
                     await SetBurstPeriod(BurstPeriod.UNSYNCHRONIZED).ConfigureAwait(false);
                 }
@@ -331,7 +328,7 @@ namespace WaveRadar
             {
                 // Cancellation raises a plain Exception, not OperationCanceledException. Callers
                 // that catch only the latter will not see it.
-                if (ct != null && ((CancellationToken)ct).IsCancellationRequested)
+                if (ct != null && ct.Value.IsCancellationRequested)
                 {
                     throw new Exception("Get Wave task cancelled");
                 }
@@ -358,8 +355,7 @@ namespace WaveRadar
                     Trace.TraceError("65k command remaing ongoing for too long");
                     throw new Exception("Cannot get wave");
                 }
-                uint cmdStatusUint = await ReadIREGDWORD(INI.CM_HregCmdInfo_CmdStatus.RegisterAddress).ConfigureAwait(false);
-                cmdStatus = (INI.CM_CmdStatus)(int)cmdStatusUint;
+                cmdStatus = (INI.CM_CmdStatus)await ReadIREGDWORD(INI.CM_HregCmdInfo_CmdStatus.RegisterAddress).ConfigureAwait(false);
                 // The delay comes after each status read, so the status is polled about every 500
                 // ms. The timeout is checked before each read.
                 await Task.Delay(500).ConfigureAwait(false);
@@ -408,7 +404,7 @@ namespace WaveRadar
             {
                 // This converts the bin index to a distance. For example, with i = 10, binToDist =
                 // 0.01 and zeroDist = 0.05, the distance is 0.1 - 0.05 = 0.05.
-                ret[i] = new Wave((float)i * binToDist - zeroDist, wave[i]);
+                ret[i] = new Wave(i * binToDist - zeroDist, wave[i]);
             }
             return ret;
         }
@@ -440,7 +436,7 @@ namespace WaveRadar
         {
             void checkCancelation()
             {
-                if (ct != null && ((CancellationToken)ct).IsCancellationRequested)
+                if (ct != null && ct.Value.IsCancellationRequested)
                 {
                     throw new Exception("Get Wave task cancelled");
                 }

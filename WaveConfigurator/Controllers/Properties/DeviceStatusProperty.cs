@@ -23,8 +23,7 @@ namespace WaveConfigurator.Controllers.Properties
         /// </summary>
         internal override string StringFromT(uint value)
         {
-            string s = "0x" + value.ToString("X");
-            return s;
+            return "0x" + value.ToString("X");
         }
     }
 }

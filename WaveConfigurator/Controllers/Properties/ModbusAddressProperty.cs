@@ -49,7 +49,7 @@ namespace WaveConfigurator.Controllers.Properties
         public override bool IsValid(string value)
         {
             // ref "The valid range is 1 - 243 and 246".
-            return byte.TryParse(value, out var address) && ((address >= 1 && address <= 243) || address == WaveRadar.INI.CM_DefaultProtected_ModbusAddress.DefaultValue);
+            return byte.TryParse(value, out var address) && ((address >= WaveRadar.Utils.MIN_VALID_MODBUS_ADDRESS && address <= WaveRadar.Utils.MAX_VALID_MODBUS_ADDRESS) || address == WaveRadar.INI.CM_DefaultProtected_ModbusAddress.DefaultValue);
         }
     }
 }

@@ -18,9 +18,8 @@ namespace WaveConfigurator.Controllers.Properties
 
         public override async Task<float> Update()
         {
-            // Cast after awaiting the result; without ConfigureAwait the continuation resumes on
-            // the captured context.
-            return (float)await this.waveRadar.GetSignalStrength();
+            // Without ConfigureAwait the continuation resumes on the captured context.
+            return await this.waveRadar.GetSignalStrength();
         }
 
         internal override string StringFromT(float value)

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Net.Configuration;
 using System.Threading.Tasks;
 
 namespace WaveConfigurator.Controllers.Properties
@@ -56,8 +55,7 @@ namespace WaveConfigurator.Controllers.Properties
                 {
                     // ConfigureAwait(false) means OnValueChanged may fire off the UI thread, so
                     // handlers must marshal to it.
-                    var v = await Update().ConfigureAwait(false);
-                    internalValue = v;
+                    internalValue = await Update().ConfigureAwait(false);
                     Trace.TraceInformation("Reading " + Description + ", value = " + StringFromT(internalValue));
                 }
                 catch
